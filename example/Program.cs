@@ -1,0 +1,17 @@
+using System;
+using DAL;
+
+DBManager Db = new DBManager();
+Console.WriteLine("ConnString: " + Db.GetConnectionString);
+
+Console.WriteLine("DateConvert(03/05/2024): " + Db.DateConvert("03/05/2024"));
+Console.WriteLine("DayAdd(12/05/24): " + Db.DayAdd("12/05/24"));
+Console.WriteLine("DateConvertMDY(25/03/2024): " + Db.DateConvertMDY("25/03/2024"));
+Console.WriteLine("DateConvertDMY(03-25-2024): " + Db.DateConvertDMY("03-25-2024"));
+Console.WriteLine("DateConvertMDYhhmm(2024-03-25T10:30): " + Db.DateConvertMDYhhmm("2024-03-25T10:30"));
+Console.WriteLine("DateDiff(3 days 4 hours): " + Db.DateDiff(new DateTime(2024, 3, 1), new DateTime(2024, 3, 4, 4, 0, 0)));
+Console.WriteLine("CompareDate(2024-03-25, 2024-03-26): " + Db.CompareDate("2024-03-25", "2024-03-26"));
+Console.WriteLine("CompareDateToD(2024-03-25, 2024-03-26): " + Db.CompareDateToD("2024-03-25", "2024-03-26"));
+Console.WriteLine("GenFixDegCode(42, 5, 0): " + Db.GenFixDegCode("42", 5, "0"));
+Console.WriteLine("GetNoInWords(12345678.50): " + Db.GetNoInWords("12345678.50"));
+Console.WriteLine("GetDigitInWords(45): " + Db.GetDigitInWords(45));
