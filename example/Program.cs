@@ -1,4 +1,6 @@
 using System;
+using System.Data;
+using System.Data.SqlClient;
 using DAL;
 
 DBManager Db = new DBManager();
@@ -15,3 +17,18 @@ Console.WriteLine("CompareDateToD(2024-03-25, 2024-03-26): " + Db.CompareDateToD
 Console.WriteLine("GenFixDegCode(42, 5, 0): " + Db.GenFixDegCode("42", 5, "0"));
 Console.WriteLine("GetNoInWords(12345678.50): " + Db.GetNoInWords("12345678.50"));
 Console.WriteLine("GetDigitInWords(45): " + Db.GetDigitInWords(45));
+
+Db.New();
+Db.OpenConnection();
+Console.WriteLine("OpenConnection: " + Db.Con.State);
+Db.CloseConnection();
+Db.ExecuteNonQuery(CommandType.Text, "DELETE FROM Parameter");
+Console.WriteLine("ExecuteNonQuery(INSERT with parameters): " + Db.ExecuteNonQuery(CommandType.Text, "INSERT INTO Parameter (usern, pwd) VALUES (@usern, @pwd)", new SqlParameter("@usern", "sender@mailer.example"), new SqlParameter("@pwd", "app-password")));
+DataTable DT = Db.ExecuteDataTable(CommandType.Text, "SELECT usern, pwd FROM Parameter WHERE usern = @usern", new SqlParameter("@usern", "sender@mailer.example"));
+Console.WriteLine("ExecuteDataTable: " + DT.Rows.Count + " row, usern = " + DT.Rows[0]["usern"]);
+DataSet DS = Db.ExecuteDataSet(CommandType.Text, "SELECT usern FROM Parameter; SELECT COUNT(*) AS Tracked FROM UserOPTrack");
+Console.WriteLine("ExecuteDataSet: " + DS.Tables.Count + " tables");
+Db.InsertUserTrack(1, 42, "asha", "Sales", "Invoice", "Save", "Invoice 12 saved");
+foreach (DataRow Row in Db.ExecuteDataSet("SELECT * FROM UserOPTrack").Tables[0].Rows)
+    Console.WriteLine("UserOPTrack: " + string.Join(", ", Row.ItemArray));
+Console.WriteLine("ExecuteDataTable(bad query) is null: " + (Db.ExecuteDataTable("SELECT * FROM NoSuchTable") == null));

@@ -87,7 +87,7 @@ namespace DAL
             if ((Cmd == null))
                 throw new ArgumentNullException("Cmd");
 
-            if ((string.IsNullOrEmpty(CmdText) | CmdText.Length == 0))
+            if ((string.IsNullOrEmpty(CmdText) || CmdText.Length == 0))
                 throw new ArgumentNullException("CmdText");
 
             // Must run before Con is read, otherwise Con is null on the first call.
