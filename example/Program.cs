@@ -32,3 +32,6 @@ Db.InsertUserTrack(1, 42, "asha", "Sales", "Invoice", "Save", "Invoice 12 saved"
 foreach (DataRow Row in Db.ExecuteDataSet("SELECT * FROM UserOPTrack").Tables[0].Rows)
     Console.WriteLine("UserOPTrack: " + string.Join(", ", Row.ItemArray));
 Console.WriteLine("ExecuteDataTable(bad query) is null: " + (Db.ExecuteDataTable("SELECT * FROM NoSuchTable") == null));
+
+Console.WriteLine("DoMail: " + Db.DoMail("<p>Invoice 12 is paid.</p>", "Invoice 12", "ravi@client.example"));
+Console.WriteLine("ErrorMail: " + Db.ErrorMail("Timeout expired", "asha", "frmInvoice", "SaveInvoice", "Sales"));

@@ -764,8 +764,7 @@ namespace DAL
                     //Send 
                     objSMTP.Send(objEmail);
 
-                    // The success text names the sender address, not ToMailAdd.
-                    return "Mail Send to" + fromAddress + " Successfully";
+                    return "Mail Send to" + ToMailAdd + " Successfully";
                 }
                 else
                 {
