@@ -52,21 +52,24 @@ namespace Stubs
                         R.Done(0xFD, 0x20, 0, 0);
                     else
                     {
+                        ushort Status = 0;
+                        int Headers = BitConverter.ToInt32(Data, 0);
                         try
                         {
                             lock (Db)
                             {
                                 if (Type == 0x03)
-                                    Call(Data, R);
+                                    Call(Data, Headers, R);
                                 else
-                                    Execute(Encoding.Unicode.GetString(Data, BitConverter.ToInt32(Data, 0), Data.Length - BitConverter.ToInt32(Data, 0)), new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase), R, 0xFD);
+                                    Execute(Encoding.Unicode.GetString(Data, Headers, Data.Length - Headers), new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase), R, 0xFD);
                             }
                         }
                         catch (Exception Ex)
                         {
                             R.Error(Ex.Message);
+                            Status = 0x02;
                         }
-                        R.Done((byte)(Type == 0x03 ? 0xFE : 0xFD), (ushort)(R.Failed ? 0x02 : 0), 0, 0);
+                        R.Done((byte)(Type == 0x03 ? 0xFE : 0xFD), Status, 0, 0);
                     }
                     R.SendTo(Stream);
                 }
@@ -102,9 +105,8 @@ namespace Stubs
         }
 
         // An RPC: sp_executesql (ProcID 10) or a procedure made by CREATE PROCEDURE.
-        private void Call(byte[] Data, Reply R)
+        private void Call(byte[] Data, int Pos, Reply R)
         {
-            int Pos = BitConverter.ToInt32(Data, 0);
             int NameLength = BitConverter.ToUInt16(Data, Pos);
             string Name = NameLength == 0xFFFF ? "sp_executesql" : Encoding.Unicode.GetString(Data, Pos + 2, NameLength * 2);
             Pos += NameLength == 0xFFFF ? 4 : 2 + NameLength * 2;
@@ -253,8 +255,6 @@ namespace Stubs
         // The tokens of one reply, sent as packets of type 0x04.
         private class Reply : BinaryWriter
         {
-            public bool Failed;
-
             public Reply() : base(new MemoryStream())
             {
             }
@@ -285,7 +285,6 @@ namespace Stubs
 
             public void Error(string Message)
             {
-                Failed = true;
                 Token(0xAA, B => { B.Write(50000); B.Write((byte)1); B.Write((byte)16); B.Write((ushort)Message.Length); B.Write(Encoding.Unicode.GetBytes(Message)); B.BVarchar(""); B.BVarchar(""); B.Write(1); });
             }
 
