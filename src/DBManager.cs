@@ -123,13 +123,19 @@ namespace DAL
             Cmd.CommandTimeout = 0;
 
             PrepareCommand(Cmd, CmdType, CmdText, Params);
-            Ret = Cmd.ExecuteNonQuery();
-            // A SqlParameter can belong to only one command's collection, so clearing it here lets
-            // callers reuse the same parameter objects.
-            Cmd.Parameters.Clear();
-            if (Con.State == ConnectionState.Open)
+            try
             {
-                Con.Close();
+                Ret = Cmd.ExecuteNonQuery();
+                // A SqlParameter can belong to only one command's collection, so clearing it here lets
+                // callers reuse the same parameter objects.
+                Cmd.Parameters.Clear();
+            }
+            finally
+            {
+                if (Con.State == ConnectionState.Open)
+                {
+                    Con.Close();
+                }
             }
             return Ret;
         }
@@ -140,8 +146,8 @@ namespace DAL
         }
 
         /// <summary>
-        /// Fills one table per result set the command returns. The connection is closed only when
-        /// Fill succeeds.
+        /// Fills one table per result set the command returns. The connection is closed whether or
+        /// not Fill succeeds.
         /// </summary>
         public DataSet ExecuteDataSet(CommandType CmdType, string CmdText, params SqlParameter[] Params)
         {
@@ -162,6 +168,7 @@ namespace DAL
             }
             catch (Exception ex)
             {
+                CloseConnection();
                 throw ex;
             }
         }
@@ -196,6 +203,7 @@ namespace DAL
             }
             catch (Exception ex)
             {
+                CloseConnection();
                 throw ex;
             }
         }
@@ -338,7 +346,8 @@ namespace DAL
 
         /// <summary>
         /// Whole days come from the TimeSpan text before the '.', e.g. 3 days 4 hours gives
-        /// "3.04:00:00", which yields 3. A span under one day yields 0.
+        /// "3.04:00:00", which yields 3. A span under one day has no '.' before its first ':', even
+        /// with fractional seconds such as "05:00:00.5000000", and yields 0.
         /// </summary>
         public decimal DateDiff(System.DateTime FD, System.DateTime TD)
         {
@@ -346,7 +355,7 @@ namespace DAL
             decimal d1;
             ch1 = Convert.ToString(TD.Subtract(FD));
             d1 = 0;
-            if (ch1.Contains("."))
+            if (ch1.Split(':')[0].Contains("."))
             {
                 d1 = Convert.ToDecimal(ch1.Split('.')[0]);
             }
@@ -526,8 +535,9 @@ namespace DAL
             C = V.Substring(9, 2);
             if (d.ToString().Contains("."))
             {
-                // Only the first two fraction digits are used, so "10.50" adds "fifty Paises".
-                P = d.ToString().Substring(d.ToString().IndexOf('.') + 1);
+                // Only the first two fraction digits are used, so "10.50" adds "fifty Paises", and a
+                // single digit is padded to two, so "10.5" adds "fifty Paises" too.
+                P = d.ToString().Substring(d.ToString().IndexOf('.') + 1).PadRight(2, '0');
             }
             else
             {

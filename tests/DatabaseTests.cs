@@ -49,6 +49,7 @@ namespace DAL.Tests
         public void ExecuteNonQuery_Refusals()
         {
             Assert.Throws<SqlException>(() => Db.ExecuteNonQuery(CommandType.Text, "SELECT * FROM NoSuchTable"));
+            Assert.Equal(ConnectionState.Closed, Db.Con.State);
             Assert.Throws<ArgumentNullException>(() => Db.ExecuteNonQuery(CommandType.Text, ""));
             Assert.Throws<ArgumentNullException>(() => Db.ExecuteNonQuery(CommandType.Text, null));
         }
@@ -60,6 +61,8 @@ namespace DAL.Tests
             Assert.Equal(2, DS.Tables.Count);
             Assert.Equal(1L, DS.Tables[0].Rows[0]["One"]);
             Assert.Equal(2, DS.Tables[1].Rows.Count);
+            Assert.Throws<SqlException>(() => Db.ExecuteDataSet(CommandType.Text, "SELECT * FROM NoSuchTable"));
+            Assert.Equal(ConnectionState.Closed, Db.Con.State);
         }
 
         [Fact]
@@ -71,6 +74,8 @@ namespace DAL.Tests
             Assert.Single(DT.Columns);
             Assert.Equal(1, DT.Rows.Count);
             Assert.Equal("asha", DT.Rows[0]["LogName"]);
+            Assert.Throws<SqlException>(() => Db.ExecuteDataTable(CommandType.Text, "SELECT * FROM NoSuchTable"));
+            Assert.Equal(ConnectionState.Closed, Db.Con.State);
         }
 
         [Fact]

@@ -32,6 +32,7 @@ namespace DAL.Tests
         {
             Assert.Equal(3m, Db.DateDiff(new DateTime(2024, 3, 1), new DateTime(2024, 3, 4, 4, 0, 0)));
             Assert.Equal(0m, Db.DateDiff(new DateTime(2024, 3, 1), new DateTime(2024, 3, 1, 5, 0, 0)));
+            Assert.Equal(0m, Db.DateDiff(new DateTime(2024, 3, 1), new DateTime(2024, 3, 1, 5, 0, 0, 500)));
         }
 
         [Fact]
@@ -55,6 +56,7 @@ namespace DAL.Tests
         [Theory]
         [InlineData("12345678", "one Crore twenty three Lacs forty five Thousands six Hundreds seventy eight only")]
         [InlineData("10.50", "ten  and fifty  Paises only")]
+        [InlineData("10.5", "ten  and fifty  Paises only")]
         public void GetNoInWords_ReadsIndianGroups(string d, string Expected)
         {
             Assert.Equal(Expected, Db.GetNoInWords(d));
