@@ -528,11 +528,11 @@ namespace DAL
                 V = V.PadLeft(11, '0');
             }
             string A = V.Substring(0, 2);
-            W = V.Substring(2, 2);
-            H = V.Substring(4, 2);
+            C = V.Substring(2, 2);
+            L = V.Substring(4, 2);
             T = V.Substring(6, 2);
-            L = V.Substring(8, 1);
-            C = V.Substring(9, 2);
+            H = V.Substring(8, 1);
+            W = V.Substring(9, 2);
             if (d.ToString().Contains("."))
             {
                 // Only the first two fraction digits are used, so "10.50" adds "fifty Paises", and a
@@ -553,12 +553,12 @@ namespace DAL
             {
                 Number += GetDigitInWords(Val) + (Val > 1 ? " Arabs " : " Arab ");
             }
-            Val = Convert.ToInt16(W);
+            Val = Convert.ToInt16(C);
             if (Val > 0)
             {
                 Number += GetDigitInWords(Val) + (Val > 1 ? " Crores " : " Crore ");
             }
-            Val = Convert.ToInt16(H);
+            Val = Convert.ToInt16(L);
             if (Val > 0)
             {
                 Number += GetDigitInWords(Val) + (Val > 1 ? " Lacs " : " Lac ");
@@ -568,12 +568,12 @@ namespace DAL
             {
                 Number += GetDigitInWords(Val) + (Val > 1 ? " Thousands " : " Thousand ");
             }
-            Val = Convert.ToInt16(L);
+            Val = Convert.ToInt16(H);
             if (Val > 0)
             {
                 Number += GetDigitInWords(Val) + (Val > 1 ? " Hundreds " : " Hundred ");
             }
-            Val = Convert.ToInt16(C);
+            Val = Convert.ToInt16(W);
             if (Val > 0)
             {
                 Number += GetDigitInWords(Val) + " ";
