@@ -718,13 +718,13 @@ namespace DAL
             SqlConnection SqlConn = new SqlConnection(ConfigurationSettings.AppSettings["ConnString"]);
             SqlCommand SqlComm = new SqlCommand(CmdText, SqlConn);
             SqlDataAdapter SqlAdap = new SqlDataAdapter();
-            DataTable DS = new DataTable();
+            DataTable DT = new DataTable();
             try
             {
                 SqlConn.Open();
                 SqlAdap.SelectCommand = SqlComm;
-                SqlAdap.Fill(DS);
-                return DS;
+                SqlAdap.Fill(DT);
+                return DT;
             }
             catch (Exception)
             {
