@@ -220,7 +220,7 @@ namespace DAL
             string mm = "";
             string dd = "";
             string yy = "";
-            ch1 = Convert.ToString(FormatDate);
+            ch1 = FormatDate;
             if (ch1.Contains("/"))
             {
                 string[] dt1;
@@ -265,12 +265,12 @@ namespace DAL
             string mm = "";
             string dd = "";
             string yy = "";
-            ch1 = Convert.ToString(FormatDate);
+            ch1 = FormatDate;
             if (ch1.Contains("/"))
             {
                 string[] dt1;
                 dt1 = ch1.Split('/');
-                mm = Convert.ToString(Convert.ToInt16(dt1[0]) + Convert.ToInt16(1));
+                mm = Convert.ToString(Convert.ToInt16(dt1[0]) + 1);
                 dd = dt1[1];
                 yy = dt1[2];
             }
@@ -278,7 +278,7 @@ namespace DAL
             {
                 string[] dt2;
                 dt2 = ch1.Split('-');
-                mm = Convert.ToString(Convert.ToInt16(dt2[0]) + Convert.ToInt16(1));
+                mm = Convert.ToString(Convert.ToInt16(dt2[0]) + 1);
                 dd = dt2[1];
                 yy = dt2[2];
             }
@@ -304,7 +304,7 @@ namespace DAL
         public string DateConvertMDY(string FormatDate)
         {
             string[] dt1;
-            dt1 = Convert.ToString(FormatDate).Split('/');
+            dt1 = FormatDate.Split('/');
             string dd = dt1[0];
             string mm = dt1[1];
             string yy = dt1[2];
@@ -323,7 +323,7 @@ namespace DAL
             string mm = "";
             string dd = "";
             string yy = "";
-            ch1 = Convert.ToString(FormatDate);
+            ch1 = FormatDate;
             if (ch1.Contains("/"))
             {
                 string[] dt1;
@@ -517,7 +517,7 @@ namespace DAL
         {
             string Number = "";
             string P, C, L, T, H, W;
-            string V = Convert.ToString(Convert.ToInt64(Convert.ToString(d).Split('.')[0]));
+            string V = Convert.ToString(Convert.ToInt64(d.Split('.')[0]));
             // More than 11 digits keeps only the last 11, so the highest digits are dropped.
             if (V.Length > 11)
             {
@@ -533,11 +533,11 @@ namespace DAL
             T = V.Substring(6, 2);
             H = V.Substring(8, 1);
             W = V.Substring(9, 2);
-            if (d.ToString().Contains("."))
+            if (d.Contains("."))
             {
                 // Only the first two fraction digits are used, so "10.50" adds "fifty Paises", and a
                 // single digit is padded to two, so "10.5" adds "fifty Paises" too.
-                P = d.ToString().Substring(d.ToString().IndexOf('.') + 1).PadRight(2, '0');
+                P = d.Substring(d.IndexOf('.') + 1).PadRight(2, '0');
             }
             else
             {
@@ -631,7 +631,7 @@ namespace DAL
             string ch1;
             string mm = "";
             string dd = "";
-            ch1 = Convert.ToString(FormatDate);
+            ch1 = FormatDate;
             if (ch1.Contains("/"))
             {
                 string[] dt1;
