@@ -374,7 +374,6 @@ namespace DAL
         {
             int V = 0;
 
-            string CurDate = System.DateTime.Now.ToString("dd/MM/yyyy");
             DateTime MadeDates = Convert.ToDateTime(FDate);
             int Val = DateTime.Compare(Convert.ToDateTime(VDate), MadeDates);
             if (Val < 0)
@@ -406,7 +405,6 @@ namespace DAL
         {
             int V = 0;
 
-            string CurDate = System.DateTime.Now.ToString("dd/MM/yyyy");
             DateTime Dates = Convert.ToDateTime(TDate);
             DateTime MadeDates = Convert.ToDateTime(VDate);
             int Val = DateTime.Compare(Dates, MadeDates);
